@@ -136,5 +136,14 @@ public class WinTabCaptureTests: IDisposable {
 		Assert.Null(capture.TheBitmap);
 		Assert.False(capture.Visible);
 	}
+
+	[Fact]
+	public void OpensAgainOnAnotherTablet() {
+		WinTabCapture capture = NewCapture(STROKE);
+		Draw(capture, 0);
+		Draw(capture, 1);
+		Assert.Equal(new Size(200, 100), capture.TheBitmap.Size);
+		Assert.True(IsPen(capture.TheBitmap, 50, 90));
+	}
 }
 }

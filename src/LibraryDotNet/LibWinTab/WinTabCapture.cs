@@ -249,7 +249,6 @@ public void Close() {
 	if (state) {
 		state   = false;
 		Visible = false;
-		Dispose();
 		b_paper.Dispose();
 		b_paper = null;
 	}
