@@ -28,9 +28,9 @@ public class WinTabCaptureTests: IDisposable {
 		File.Delete(stub_file);
 	}
 
-	// Point the stand-in at the given tablets and samples //
-	private WinTabCapture NewCapture(string Stub) {
-		File.WriteAllText(stub_file, Stub);
+	// Point the stand-in at the tablets and the stroke //
+	private WinTabCapture NewCapture() {
+		File.WriteAllText(stub_file, STROKE);
 		Environment.SetEnvironmentVariable("WINTAB_STUB", stub_file);
 		form.Show();
 		return new WinTabCapture();
@@ -60,7 +60,7 @@ public class WinTabCaptureTests: IDisposable {
 
 	[Fact]
 	public void ListsTheTablets() {
-		ArrayList list = NewCapture(STROKE).TheList.List;
+		ArrayList list = NewCapture().TheList.List;
 		Assert.Equal(2, list.Count);
 		Assert.Equal("Square Pad", list[0].ToString());
 		WinTabDevice wide = (WinTabDevice) list[1];
@@ -76,14 +76,14 @@ public class WinTabCaptureTests: IDisposable {
 	[Fact]
 	public void OpensFittedToTheFrame() {
 		// A wide tablet in a square frame: full width, centred height //
-		WinTabCapture capture = NewCapture(STROKE);
+		WinTabCapture capture = NewCapture();
 		capture.Open(1, form, new Rectangle(10, 20, 100, 100), 2, 3, Color.Red, Color.White);
 		Assert.Equal(new Rectangle(10, 45, 100, 50), capture.Bounds);
 		Assert.Equal(new Size(400, 200), capture.TheBitmap.Size);
 		Assert.True(AllPaper(capture.TheBitmap));
 
 		// A square tablet in a wide frame: full height, centred width //
-		capture = NewCapture(STROKE);
+		capture = NewCapture();
 		capture.Open(0, form, new Rectangle(0, 0, 300, 100), 1, 3, Color.Red, Color.White);
 		Assert.Equal(new Rectangle(100, 0, 100, 100), capture.Bounds);
 
@@ -95,7 +95,7 @@ public class WinTabCaptureTests: IDisposable {
 
 	[Fact]
 	public void DrawsWhileThereIsPressure() {
-		WinTabCapture capture = NewCapture(STROKE);
+		WinTabCapture capture = NewCapture();
 		Draw(capture, 0);
 		Assert.True(IsPen(capture.TheBitmap, 50, 90));		// line with pressure
 		Assert.False(IsPen(capture.TheBitmap, 90, 70));		// move without pressure
@@ -109,7 +109,7 @@ public class WinTabCaptureTests: IDisposable {
 
 	[Fact]
 	public void ClearsTheDrawing() {
-		WinTabCapture capture = NewCapture(STROKE);
+		WinTabCapture capture = NewCapture();
 		Draw(capture, 0);
 		capture.Clear();
 		Assert.True(AllPaper(capture.TheBitmap));
@@ -117,7 +117,7 @@ public class WinTabCaptureTests: IDisposable {
 
 	[Fact]
 	public void WritesTheDrawing() {
-		WinTabCapture capture = NewCapture(STROKE);
+		WinTabCapture capture = NewCapture();
 		Draw(capture, 0);
 		string file = Path.GetTempFileName();
 		capture.Write(file, ImageFormat.Png);
@@ -130,7 +130,7 @@ public class WinTabCaptureTests: IDisposable {
 
 	[Fact]
 	public void Closes() {
-		WinTabCapture capture = NewCapture(STROKE);
+		WinTabCapture capture = NewCapture();
 		Draw(capture, 0);
 		capture.Close();
 		Assert.Null(capture.TheBitmap);
@@ -139,7 +139,7 @@ public class WinTabCaptureTests: IDisposable {
 
 	[Fact]
 	public void OpensAgainOnAnotherTablet() {
-		WinTabCapture capture = NewCapture(STROKE);
+		WinTabCapture capture = NewCapture();
 		Draw(capture, 0);
 		Draw(capture, 1);
 		Assert.Equal(new Size(200, 100), capture.TheBitmap.Size);
