@@ -258,16 +258,12 @@ public void Close() {
 //-----------//
 
 protected override void WndProc(ref Message m) {
-	const int WT_PACKET = 0x7FF0;
-
-	int kind = m.Msg;
-	if (kind == WT_PACKET) {
+	if (m.Msg == WinTabConstant.WT_PACKET) {
 
 		// WinTab packet received //
 
 		byte [] B = new byte[16];
-		IntPtr L = m.LParam;
-		if (WTPacket(L.ToInt32(), m.WParam.ToInt32(), B)) {
+		if (WTPacket(m.LParam.ToInt32(), m.WParam.ToInt32(), B)) {
 
 			// Decode the packet //
 			int buttons = BitConverter.ToInt32(B, 0);
