@@ -118,8 +118,8 @@ Rectangle Frame, float Scale, int PSize, Color CPen, Color CPaper
 	dp = wd.Pressure;
 
 	// Re-fit the rectangle to original resolution //
-	float x_frame = (float) Frame.Width / (float) Frame.Height;
-	float x_final = (float) dx / (float) dy;
+	float x_frame = (float) Frame.Width / Frame.Height;
+	float x_final = (float) dx / dy;
 	int w, h;
 	if (x_final > x_frame) {
 		w = Frame.Width;
